@@ -4,7 +4,8 @@
 set -e
 cd "$(dirname "$0")/.."
 export PROSODY_DIR="$PWD/.prosody"
-[ -f .prosody/prosody.pid ] && kill "$(cat .prosody/prosody.pid)" 2>/dev/null && sleep 1
+pid=$(cat .prosody/prosody.pid 2>/dev/null || true)
+[ -n "$pid" ] && kill "$pid" 2>/dev/null && while kill -0 "$pid" 2>/dev/null; do sleep 0.1; done
 rm -rf .prosody && mkdir .prosody
 for user in alice bob carol dave; do
 	prosodyctl --config prosody/prosody.cfg.lua register $user localhost 123456
