@@ -260,7 +260,7 @@ namespace JalbeVel
 		{
 			if(this.listView1.SelectedItems.Count > 0)
 			{
-				DataRow dr = htAllUser[this.listView1.SelectedItems[0].Tag.ToString()] as DataRow;
+				DataRow dr = htAllUser[this.listView1.SelectedItems[0].Tag.ToString().ToLower()] as DataRow;
 				if(dr != null && !Util.Forms.ContainsKey(dr["Jid"]))
 				{
 					frmChat frmchat = new frmChat(new Jid((string)dr["Jid"]),this.xmppCon,dr["fullname"].ToString(),htAllUser,image,isVisible);
@@ -277,7 +277,7 @@ namespace JalbeVel
 			{
 				if(count == 1)//只有一人
 				{
-					DataRow dr = htAllUser[this.RosterJidListStr[0].ToString()] as DataRow;
+					DataRow dr = htAllUser[this.RosterJidListStr[0].ToString().ToLower()] as DataRow;
 					if(!Util.Forms.ContainsKey(dr["Jid"]))
 					{
 						frmChat frmchat = new frmChat(new Jid(dr["Jid"].ToString()),this.xmppCon,dr["fullname"].ToString(),htAllUser,image,isVisible);
@@ -324,7 +324,7 @@ namespace JalbeVel
 				// Rows reset to offline so that only users who reply show a status. The list view
 				// shows the change only after a re-sort or search.
 				dr["state"] = "离线";
-				if(this.jid.Bare.CompareTo(dr["Jid"].ToString()) != 0)
+				if(this.jid.Bare.ToLower().CompareTo(dr["Jid"].ToString().ToLower()) != 0)
 				{
 					// One Message and Receipt are reused, so the ID and recipient are overwritten
 					// before each send.
@@ -411,6 +411,7 @@ namespace JalbeVel
 				this.listView1.Items.Clear();
 				foreach(DataRow dr in this.dt.Select("fullname like '%" + EscapeLike(frmFind.fullname) + "%'"))
 				{
+					if(jid.Bare.ToLower() == dr["Jid"].ToString().ToLower()) continue;
 					ListViewItem lvi = new ListViewItem();
 					lvi.ImageIndex = (int)dr["image"];
 					lvi.Tag = dr["Jid"].ToString();

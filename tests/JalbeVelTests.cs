@@ -65,6 +65,12 @@ public class JalbeVelTests
 		Assert.Same(chat, Util.Forms["bob@localhost"]);
 		chat.Close();
 		Assert.False(Util.Forms.ContainsKey("bob@localhost"));
+		// 发送消息 to one user whose Jid is written with capitals opens the chat too.
+		((DataRow)alice.htAllUser["bob@localhost"])["Jid"] = "Bob@localhost";
+		Call(alice.frmAll, "listView1_ColumnClick", new ColumnClickEventArgs(0));
+		Select(alice, "Bob@localhost");
+		Call(alice.frmAll, "menuItem1_Click", EventArgs.Empty);
+		((Form)Util.Forms["Bob@localhost"]).Close();
 		Close(bob, alice);
 	}
 
